@@ -95,7 +95,10 @@ public class RenreLorMouse : MonoBehaviour
                 if (HasButton(r))
                 {
                     if (lastButton != GetButton(r))
+                    {
+                        if (lastButton != null) MouseExit(lastButton, pointerEventData);
                         lastButton = GetButton(r);
+                    }
 
                     MouseDown(lastButton, pointerEventData);
 
@@ -115,11 +118,16 @@ public class RenreLorMouse : MonoBehaviour
                 if (HasButton(r))
                 {
                     if (lastButton != GetButton(r))
+                    {
+                        if (lastButton != null) MouseExit(lastButton, pointerEventData);
                         lastButton = GetButton(r);
+                    }
 
                     MouseUp(lastButton, pointerEventData);
                 }
             }
+            // Every release ends the press, on a button or not, so a later release clicks only after its own press.
+            clicked = false;
         }
 
         else
@@ -138,7 +146,10 @@ public class RenreLorMouse : MonoBehaviour
                         hasFoundButton = true;
 
                         if (lastButton != GetButton(r))
+                        {
+                            if (lastButton != null) MouseExit(lastButton, pointerEventData);
                             lastButton = GetButton(r);
+                        }
 
                         MouseEnter(lastButton, pointerEventData);
 

@@ -143,6 +143,24 @@ public class JobTests
         Assert.False(next.isPointerInside);
         Assert.False(Cursor.visible);
 
+        // Straight onto an adjacent button: hovering, pressing and releasing there each exit the last one.
+        RectTransform rect = new GameObject("Other").AddComponent<RectTransform>();
+        rect.parent = GameObject.Find("M3D UI Canvas").transform;
+        rect.anchoredPosition = new Vector2(360, 100);
+        rect.sizeDelta = new Vector2(200, 80);
+        rect.gameObject.AddComponent<Image>();
+        Button other = rect.gameObject.AddComponent<Button>();
+        Program.Frame(284, 56, false);
+        Program.Frame(640, 56, false);
+        Assert.False(next.isPointerInside);
+        Program.Frame(284, 56, true);
+        Assert.False(other.isPointerInside);
+        Program.Frame(284, 56, false);
+        Program.Frame(284, 56, false);
+        Program.Frame(284, 56, true);
+        Program.Frame(640, 56, false);
+        Assert.False(next.isPointerInside);
+
         Program.BuildScene();
         Assert.True(Cursor.visible);
     }
@@ -195,22 +213,25 @@ public class JobTests
     }
 
     [Fact]
-    public void OverrideUsesTheManualValuesAndAnUnchangedRigStaysPut()
+    public void OverrideUsesTheManualValuesOnceEnabledOrEdited()
     {
         JalroZa rig = Program.BuildScene();
-        rig.overrideCalculatedValues = true;
+        Program.Frame(0, 0, false);
         rig.manualCameraSeparation = 0.2f;
         rig.manualFilmOffset = 0.05f;
         Program.Frame(0, 0, false);
+        Assert.Equal(0.3f, rig.childCameras[0].transform.localPosition.x, 5);
+        Assert.Equal(0.2f, rig.manualCameraSeparation);
 
+        rig.overrideCalculatedValues = true;
+        Program.Frame(0, 0, false);
         Assert.Equal(0.6f, rig.childCameras[0].transform.localPosition.x, 5);
         Assert.Equal(-0.4f, rig.childCameras[5].transform.localPosition.x, 5);
         Assert.Equal(0.033f, rig.childCameras[5].lensShift.x, 5);
-        Assert.Equal(0.2f, rig.manualCameraSeparation);
 
         rig.manualCameraSeparation = 0.5f;
         Program.Frame(0, 0, false);
-        Assert.Equal(0.6f, rig.childCameras[0].transform.localPosition.x, 5);
+        Assert.Equal(1.5f, rig.childCameras[0].transform.localPosition.x, 5);
     }
 
     [Fact]
@@ -221,6 +242,10 @@ public class JobTests
         Find<Button>("Next").onClick.AddListener(() => clicks++);
         Program.Frame(960, 540, true);
         Program.Frame(160, 100, true);
+        Program.Frame(160, 100, false);
+        Program.Frame(160, 100, true);
+        Program.Frame(960, 540, false);
+        Program.Frame(960, 540, true);
         Program.Frame(160, 100, false);
         Assert.Equal(0, clicks);
 

@@ -94,6 +94,9 @@ public class JalroZa : MonoBehaviour
     private RenderTexture rightRenderTexture;
     private float _oldFocalLength;
     private float _oldInterOcular;
+    private bool _oldOverride;
+    private float _oldManualSeparation;
+    private float _oldManualFilmOffset;
 
     private Color opaquePixel;
     private Color clearPixel;
@@ -462,7 +465,8 @@ public class JalroZa : MonoBehaviour
 
     void LateUpdate()
     {
-        if (_oldFocalLength != focalLength || _oldInterOcular != interOcularDistance)
+        if (_oldFocalLength != focalLength || _oldInterOcular != interOcularDistance || _oldOverride != overrideCalculatedValues
+            || (overrideCalculatedValues && (_oldManualSeparation != manualCameraSeparation || _oldManualFilmOffset != manualFilmOffset)))
         {
             if (overrideCalculatedValues)
             {
@@ -475,6 +479,9 @@ public class JalroZa : MonoBehaviour
 
             _oldInterOcular = interOcularDistance;
             _oldFocalLength = focalLength;
+            _oldOverride = overrideCalculatedValues;
+            _oldManualSeparation = manualCameraSeparation;
+            _oldManualFilmOffset = manualFilmOffset;
         }
     }
 
@@ -531,9 +538,11 @@ public class JalroZa : MonoBehaviour
 
     private void CreateTextures()
     {
+        if (rightRenderTexture != null) DestroyImmediate(rightRenderTexture);
         rightRenderTexture = new RenderTexture(horizontalPixels, verticalPixels, 32);
         rightCamera.targetTexture = rightRenderTexture;
 
+        if (rightMask != null) DestroyImmediate(rightMask);
         rightMask = new Texture2D(horizontalPixels, verticalPixels, TextureFormat.ARGB32, false);
 
         if (tabletMaterial != null)

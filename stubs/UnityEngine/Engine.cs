@@ -41,6 +41,11 @@ namespace UnityEngine
     public class Object
     {
         public string name { get; set; }
+
+        // The engine frees the object's native memory here; the stand-in holds none.
+        public static void DestroyImmediate(Object obj)
+        {
+        }
     }
 
     public class GameObject : Object

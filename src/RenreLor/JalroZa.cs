@@ -79,7 +79,7 @@ public class JalroZa : MonoBehaviour
 
     [HideInInspector] public float filmOffset
     {
-        get { return interOcularDistance * (((float)focalLength * 0.003336089f) - 0.000209397f); }
+        get { return interOcularDistance * ((focalLength * 0.003336089f) - 0.000209397f); }
     }
 
     public Color focusLine = new Color(0, 0, 1);
@@ -505,7 +505,7 @@ public class JalroZa : MonoBehaviour
         foreach (Camera cam in childCameras)
         {
             cam.usePhysicalProperties = true;
-            cam.focalLength = (float)focalLength;
+            cam.focalLength = focalLength;
         }
 
         manualCameraSeparation = cameraSeparation;
@@ -532,7 +532,7 @@ public class JalroZa : MonoBehaviour
 
         foreach (Camera cam in childCameras)
         {
-            cam.focalLength = (float)focalLength;
+            cam.focalLength = focalLength;
         }
     }
 

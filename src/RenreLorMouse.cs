@@ -17,7 +17,7 @@ public class RenreLorMouse : MonoBehaviour
     [SerializeField] Sprite mouseSprite;
     Image mouseImage;
 
-    Vector2 outputCanvasResolution;
+    Vector2 uiCanvasResolution;
 
 
     GraphicRaycaster graphicRaycaster;
@@ -56,7 +56,7 @@ public class RenreLorMouse : MonoBehaviour
         try
         {
             GameObject c = GameObject.Find("M3D UI Canvas");
-            outputCanvasResolution = c.GetComponent<CanvasScaler>().referenceResolution;
+            uiCanvasResolution = c.GetComponent<CanvasScaler>().referenceResolution;
             graphicRaycaster = c.GetComponent<GraphicRaycaster>();
         }
         catch
@@ -226,7 +226,7 @@ public class RenreLorMouse : MonoBehaviour
     {
         // Maps the normalized position into the canvas reference resolution, so (0.5, 0.5) on a
         // 1080x1920 canvas gives (540, 960).
-        return ScaledMousePos() * outputCanvasResolution;
+        return ScaledMousePos() * uiCanvasResolution;
     }
 
     void OnSceneLoaded(Scene scene, LoadSceneMode mode)

@@ -1,4 +1,4 @@
-// The start: builds the scene as the editor would hold it, then does the engine's part for each
+// The example: builds the scene as the editor would hold it, then does the engine's part for each
 // line of standard input (inspector edits, UI calls, frames and scene loads).
 using System;
 using System.Collections.Generic;

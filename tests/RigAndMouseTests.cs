@@ -1,5 +1,4 @@
-// One test a job of the rig and the mouse, driven as the example drives them, then the rules,
-// branches and error paths that the jobs rest on.
+// Tests of the rig, its visual aids and the mouse, driven as the example drives them.
 using System;
 using System.IO;
 using System.Linq;
@@ -13,7 +12,7 @@ using static RenreLor.JalroZa;
 // The engine stand-in keeps static state (scene, input, cursor).
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class JobTests
+public class RigAndMouseTests
 {
     static T Find<T>(string name)
     {
